@@ -270,8 +270,6 @@ public class Building : MonoBehaviour
 			if(Input.GetButtonDown("Get Brick Cat 1"))
 			{
 				brCatCurrent = 0;
-				// catBrLastObj may hold a negative index left by downward cycling, so the absolute
-				// value is the child to spawn.
 				var t = Mathf.Abs(catBrLastObj[0]);
 				SpawnBrick(brickCats[0].transform.GetChild(t).gameObject);
 			}
@@ -310,8 +308,6 @@ public class Building : MonoBehaviour
 		{
 			if(Input.GetButtonDown("Cycle Brick Up") || Input.GetAxis("Mouse ScrollWheel") > 0)
 			{
-				// The stored index can be negative after cycling down; cycling up from -2 gives
-				// -1, which still selects child 1 via Mathf.Abs.
 				var i = catBrLastObj[brCatCurrent];
 
 				// Looping check
@@ -327,12 +323,10 @@ public class Building : MonoBehaviour
 			{
 				var i = catBrLastObj[brCatCurrent];
 
-				// Counts down to negative indices; Mathf.Abs at the GetChild call maps them back,
-				// so -2 selects child 2. The wrap bound mirrors the upward case: with 5 bricks, -4
-				// wraps back to 0.
-				if(i-- <= -(catBrCount[brCatCurrent] - 1))
+				// Looping check
+				if(i-- <= 0)
 				{
-					i = 0;
+					i = catBrCount[brCatCurrent] - 1;
 				}
 				catBrLastObj[brCatCurrent] = i;
 
@@ -699,8 +693,12 @@ public class Building : MonoBehaviour
 		var checkBrResult = OctreeStruct.CheckBrGrid(meshLists, shortDir, brickPosition);
 
 		// The error display runs on every plant attempt, including success with result 0.
+		// The previous error display is stopped, so it can't clear the new one early.
+		if(brErrorFunc != null)
+		{
+			StopCoroutine(brErrorFunc);
+		}
 		brErrorFunc = GUIs.SetBrError(checkBrResult);
-		StopCoroutine(brErrorFunc);
 		StartCoroutine(brErrorFunc);
 
 		// Any nonzero result means the grid meshes didn't fit, and nothing is added to either
