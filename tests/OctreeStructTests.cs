@@ -48,9 +48,12 @@ public class OctreeStructTests : SceneTest
 		Run("Shift Brick Y +1", "Plant Brick");
 		Scene.Look(0.25f, 0.3f, -3, 0, 0);
 		Run("Remove Brick");
-		Assert.Contains("planted 2", Run("Shift Brick Y -1", "Plant Brick"));
+		// A plate in the removed brick's place, held by the sockets of the brick above alone.
+		Assert.Contains("Plate 1x1 at (0, 0.4, 0)", Run("Get Brick Cat 2", "Plate-Shift Down"));
+		Assert.Contains("planted 2", Run("Plant Brick"));
+		Assert.Contains("planted 3", Run("Plate-Shift Down", "Plate-Shift Down", "Plant Brick"));
 		Assert.Contains("error: \"Blocked by another brick\"", Run("Shift Brick Y +1", "Plant Brick"));
-		Assert.Contains("planted 3", Run("Shift Brick Y +1", "Plant Brick"));
+		Assert.Contains("planted 4", Run("Shift Brick Y +1", "Plant Brick"));
 	}
 
 	[Fact]
@@ -59,6 +62,9 @@ public class OctreeStructTests : SceneTest
 		Assert.Contains("planted 1", PlantAt(60.1f, 70.1f));
 		Assert.Contains("planted 2", PlantAt(-50.1f, -40.1f));
 		var octree = Scene.OctreeStruct.Octree;
+		// Doubled toward each brick from 16: up three times, then down once.
+		Assert.Equal(256, octree.bounds.size.x);
+		Assert.Equal(256, Scene.OctreeStruct.Octree_Mesh.bounds.size.x);
 		Assert.Equal(60.25f, Scene.OctreeStruct.GetBrick(octree, new Vector3(60.25f, 0.3f, 70.25f)).center.x, 3);
 		Assert.True(Vector3.zero == Scene.OctreeStruct.GetBrick(octree, new Vector3(10.25f, 0.3f, 10.25f)).size);
 		Assert.Contains("error: \"Blocked by another brick\"", Run("Plant Brick"));

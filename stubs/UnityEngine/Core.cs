@@ -43,10 +43,10 @@ namespace UnityEngine
 			return clone;
 		}
 
-		// Takes effect at the end of the frame.
+		// Destroys a GameObject, its components and its children at the end of the frame.
 		public static void Destroy(Object obj)
 		{
-			Host.toDestroy.Add(obj);
+			Host.toDestroy.Add((GameObject)obj);
 		}
 	}
 
@@ -248,7 +248,7 @@ namespace UnityEngine
 	public static class Host
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
-		internal static readonly List<Object> toDestroy = new List<Object>();
+		internal static readonly List<GameObject> toDestroy = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static int frame;
 
@@ -275,7 +275,7 @@ namespace UnityEngine
 				behaviour.started = true;
 				Call(behaviour, "Start");
 			}
-			foreach(var behaviour in behaviours.Where(b => b != null))
+			foreach(var behaviour in behaviours)
 			{
 				Call(behaviour, "Update");
 			}
@@ -306,15 +306,9 @@ namespace UnityEngine
 				?.Invoke(behaviour, null);
 		}
 
-		private static void Remove(Object obj)
+		private static void Remove(GameObject go)
 		{
-			obj.destroyed = true;
-			if(obj is Component component)
-			{
-				component.gameObject.components.Remove(component);
-				return;
-			}
-			var go = (GameObject)obj;
+			go.destroyed = true;
 			objects.Remove(go);
 			go.components.ForEach(c => c.destroyed = true);
 			for(var i = go.transform.childCount - 1; i >= 0; i--)
