@@ -30,14 +30,14 @@ public class ExampleScene
 	public readonly FloorGen FloorGen;
 	public readonly OctreeStruct OctreeStruct;
 	public readonly GameObject Player;
-	private readonly GameObject objsToRemove;
+	public readonly GameObject ObjsToRemove;
 
 	public ExampleScene()
 	{
 		Host.Reset();
 		new GameObject("MapObjects");
 		new GameObject("TempBricks");
-		objsToRemove = new GameObject("ObjsToRemove");
+		ObjsToRemove = new GameObject("ObjsToRemove");
 		OctreeStruct = new GameObject("OctreesParent").AddComponent<OctreeStruct>();
 
 		var bricksRef = new GameObject("BricksRef");
@@ -236,7 +236,7 @@ public class ExampleScene
 	}
 
 	public int PlantedCount => OctreeStruct.transform.childCount;
-	public int LooseCount => objsToRemove.transform.childCount;
+	public int LooseCount => ObjsToRemove.transform.childCount;
 
 	// Tiles of the floor mesh; slots a round floor leaves empty have no triangles.
 	public int FloorTiles

@@ -47,7 +47,7 @@ public abstract class SceneTest
 
 	protected GameObject LooseBrick()
 	{
-		return GameObject.Find("ObjsToRemove").transform.GetChild(0).gameObject;
+		return Scene.ObjsToRemove.transform.GetChild(0).gameObject;
 	}
 
 	protected static void AssertAt(Vector3 expected, GameObject obj)
