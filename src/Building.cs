@@ -221,7 +221,7 @@ public class Building : MonoBehaviour
 					enabBuilding = false;
 					if(brick != null)
 					{
-						Destroy(brick);
+						DestroyBrick(brick);
 					}
 				}
 			}
@@ -515,7 +515,7 @@ public class Building : MonoBehaviour
 			// changes and the old preview stays.
 			if(brick != null)
 			{
-				Destroy(brick);
+				DestroyBrick(brick);
 			}
 
 			var c = GetBrickColor();
@@ -551,7 +551,7 @@ public class Building : MonoBehaviour
 
 		if(brick != null)
 		{
-			Destroy(brick);
+			DestroyBrick(brick);
 		}
 
 		brick = CloneBrick(refBrick, bPos, c, 0);
@@ -878,6 +878,12 @@ public class Building : MonoBehaviour
 		var colMesh = meshData.collisionMesh;
 
 		brick.GetComponent<MeshFilter>().mesh = rendMesh;
+		// CloneBrick's collision copy is held by nothing else once the shared mesh replaces it.
+		var prevColMesh = brick.GetComponent<MeshCollider>().sharedMesh;
+		if(prevColMesh != data[brData.rotationID].collisionMesh)
+		{
+			Destroy(prevColMesh);
+		}
 		brick.GetComponent<MeshCollider>().sharedMesh = colMesh;
 
 		// brData must refer to this brick's BrickData; CycleBrick and SpawnBrick assign it before
@@ -1085,6 +1091,25 @@ public class Building : MonoBehaviour
 		RecolorBrick(clone, newColor);
 
 		return clone;
+	}
+
+	//Destroy a brick made by CloneBrick, with the mesh copies it made for it.
+	public void DestroyBrick(GameObject obj)
+	{
+		var metaData = obj.GetComponents<BrickMeshData>();
+		var collMesh = obj.GetComponent<MeshCollider>().sharedMesh;
+		for(int i = 0; i < 4; i++)
+		{
+			Destroy(metaData[i].renderMesh);
+		}
+
+		// The collider holds CloneBrick's collision copy until SetRotModel sets a shared one.
+		if(collMesh != metaData[obj.GetComponent<BrickData>().rotationID].collisionMesh)
+		{
+			Destroy(collMesh);
+		}
+
+		Destroy(obj);
 	}
 
 	/// <summary>

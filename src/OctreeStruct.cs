@@ -39,7 +39,7 @@ public class OctreeStruct : MonoBehaviour
 			var loose = objsToRemove.transform.GetChild(i).gameObject;
 			if(Time.timeSinceLevelLoad - loose.GetComponent<BrickData>().spawnTime > looseBrickLife)
 			{
-				Destroy(loose);
+				building.DestroyBrick(loose);
 			}
 		}
 	}

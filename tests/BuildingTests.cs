@@ -38,7 +38,10 @@ public class BuildingTests : SceneTest
 	public void CycleReplacesThePreviewAtTheSamePlaceAndTurnWrappingAtBothEnds()
 	{
 		Run("Get Brick Cat 1", "Shift Brick X +1", "Rotate Brick CW", "wait 3");
+		var old = Preview.GetComponents<BrickMeshData>();
 		Assert.Contains("Brick 1x2 at (0.5, 0, 0) turn 1", Run("Cycle Brick Up"));
+		// The replaced preview's mesh copies go with it; the shared collision meshes stay.
+		Assert.All(old, meshData => Assert.True(meshData.renderMesh == null && meshData.collisionMesh != null));
 		Assert.Contains("Brick 1x1 at (0.5, 0, 0) turn 1", Run("Cycle Brick Down"));
 		Assert.Contains("Brick 2x4", Run("Cycle Brick Down"));
 		Assert.Contains("Brick 2x2", Run("Cycle Brick Down"));

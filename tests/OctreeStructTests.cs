@@ -103,7 +103,11 @@ public class OctreeStructTests : SceneTest
 		Run("Remove Brick");
 		Assert.True(new Vector3(0, 0, 80) == brick.GetComponent<Rigidbody>().lastForce);
 		Assert.Contains("loose 1", Run("wait 540"));
+		var renderMesh = brick.GetComponent<MeshFilter>().mesh;
+		var collisionMesh = brick.GetComponent<MeshCollider>().sharedMesh;
 		Assert.Contains("loose 0", Run("wait 70"));
 		Assert.True(brick == null);
+		// Its own mesh copies go with it.
+		Assert.True(renderMesh == null && collisionMesh == null);
 	}
 }

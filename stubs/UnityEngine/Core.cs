@@ -43,10 +43,10 @@ namespace UnityEngine
 			return clone;
 		}
 
-		// Destroys a GameObject, its components and its children at the end of the frame.
+		// Destroys an object at the end of the frame; a GameObject with its components and children.
 		public static void Destroy(Object obj)
 		{
-			Host.toDestroy.Add((GameObject)obj);
+			Host.toDestroy.Add(obj);
 		}
 	}
 
@@ -248,7 +248,7 @@ namespace UnityEngine
 	public static class Host
 	{
 		internal static readonly List<GameObject> objects = new List<GameObject>();
-		internal static readonly List<GameObject> toDestroy = new List<GameObject>();
+		internal static readonly List<Object> toDestroy = new List<Object>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static int frame;
 
@@ -294,7 +294,11 @@ namespace UnityEngine
 
 			foreach(var obj in toDestroy.ToList())
 			{
-				Remove(obj);
+				if(obj is GameObject go)
+				{
+					Remove(go);
+				}
+				obj.destroyed = true;
 			}
 			toDestroy.Clear();
 			Time.timeSinceLevelLoad += 1f / 60;
