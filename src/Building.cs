@@ -879,11 +879,7 @@ public class Building : MonoBehaviour
 
 		brick.GetComponent<MeshFilter>().mesh = rendMesh;
 		// CloneBrick's collision copy is held by nothing else once the shared mesh replaces it.
-		var prevColMesh = brick.GetComponent<MeshCollider>().sharedMesh;
-		if(prevColMesh != data[brData.rotationID].collisionMesh)
-		{
-			Destroy(prevColMesh);
-		}
+		DestroyCollisionCopy(brick);
 		brick.GetComponent<MeshCollider>().sharedMesh = colMesh;
 
 		// brData must refer to this brick's BrickData; CycleBrick and SpawnBrick assign it before
@@ -1097,19 +1093,24 @@ public class Building : MonoBehaviour
 	public void DestroyBrick(GameObject obj)
 	{
 		var metaData = obj.GetComponents<BrickMeshData>();
-		var collMesh = obj.GetComponent<MeshCollider>().sharedMesh;
 		for(int i = 0; i < 4; i++)
 		{
 			Destroy(metaData[i].renderMesh);
 		}
 
 		// The collider holds CloneBrick's collision copy until SetRotModel sets a shared one.
-		if(collMesh != metaData[obj.GetComponent<BrickData>().rotationID].collisionMesh)
+		DestroyCollisionCopy(obj);
+		Destroy(obj);
+	}
+
+	//Destroy the collider's mesh when it is CloneBrick's copy and not the turn's shared one.
+	private void DestroyCollisionCopy(GameObject obj)
+	{
+		var collMesh = obj.GetComponent<MeshCollider>().sharedMesh;
+		if(collMesh != obj.GetComponents<BrickMeshData>()[obj.GetComponent<BrickData>().rotationID].collisionMesh)
 		{
 			Destroy(collMesh);
 		}
-
-		Destroy(obj);
 	}
 
 	/// <summary>
