@@ -114,7 +114,7 @@ public class Building : MonoBehaviour
 		for(var i = 0; i < count; i++)
 		{
 			//Do not combine.
-			var childObj = brickCatsPar.transform.GetChild(i).transform.gameObject;
+			var childObj = brickCatsPar.transform.GetChild(i).gameObject;
 			brickCats[i] = childObj;
 			catBrCount[i] = childObj.transform.childCount;
 			catBrLastObj[i] = 0;
@@ -270,36 +270,31 @@ public class Building : MonoBehaviour
 			if(Input.GetButtonDown("Get Brick Cat 1"))
 			{
 				brCatCurrent = 0;
-				var t = Mathf.Abs(catBrLastObj[0]);
-				SpawnBrick(brickCats[0].transform.GetChild(t).gameObject);
+				SpawnBrick(brickCats[0].transform.GetChild(Mathf.Abs(catBrLastObj[0])).gameObject);
 			}
 
 			if(Input.GetButtonDown("Get Brick Cat 2"))
 			{
 				brCatCurrent = 1;
-				var t = Mathf.Abs(catBrLastObj[1]);
-				SpawnBrick(brickCats[1].transform.GetChild(t).gameObject);
+				SpawnBrick(brickCats[1].transform.GetChild(Mathf.Abs(catBrLastObj[1])).gameObject);
 			}
 
 			if(Input.GetButtonDown("Get Brick Cat 3"))
 			{
 				brCatCurrent = 2;
-				var t = Mathf.Abs(catBrLastObj[2]);
-				SpawnBrick(brickCats[2].transform.GetChild(t).gameObject);
+				SpawnBrick(brickCats[2].transform.GetChild(Mathf.Abs(catBrLastObj[2])).gameObject);
 			}
 
 			if(Input.GetButtonDown("Get Brick Cat 4"))
 			{
 				brCatCurrent = 3;
-				var t = Mathf.Abs(catBrLastObj[3]);
-				SpawnBrick(brickCats[3].transform.GetChild(t).gameObject);
+				SpawnBrick(brickCats[3].transform.GetChild(Mathf.Abs(catBrLastObj[3])).gameObject);
 			}
 
 			if(Input.GetButtonDown("Get Brick Cat 5"))
 			{
 				brCatCurrent = 4;
-				var t = Mathf.Abs(catBrLastObj[4]);
-				SpawnBrick(brickCats[4].transform.GetChild(t).gameObject);
+				SpawnBrick(brickCats[4].transform.GetChild(Mathf.Abs(catBrLastObj[4])).gameObject);
 			}
 		}
 
@@ -381,8 +376,7 @@ public class Building : MonoBehaviour
 
 			if(Physics.Raycast(ray, out var hit, 100, ~(1 << 9)))
 			{
-				var v = hit.point;
-				brick.transform.position = SnapBrPos(new Vector3(v.x, v.y, v.z));
+				brick.transform.position = SnapBrPos(hit.point);
 			}
 		}
 	}
@@ -604,8 +598,7 @@ public class Building : MonoBehaviour
 
 		if(brBounds.size != Vector3.zero)
 		{
-			var goToRemove = OctreeStruct.Octree_Mesh;
-			OctreeStruct.RemoveBrick(goToRemove, rayForce, tarPoint, brBounds);
+			OctreeStruct.RemoveBrick(OctreeStruct.Octree_Mesh, rayForce, tarPoint, brBounds);
 		}
 	}
 
@@ -646,8 +639,7 @@ public class Building : MonoBehaviour
 
 		if(brBounds.size != Vector3.zero)
 		{
-			var goToPaint = OctreeStruct.Octree_Mesh;
-			OctreeStruct.RepaintBrick(goToPaint, tarPoint, GetBrickColor(), brBounds);
+			OctreeStruct.RepaintBrick(OctreeStruct.Octree_Mesh, tarPoint, GetBrickColor(), brBounds);
 		}
 	}
 
@@ -1014,8 +1006,7 @@ public class Building : MonoBehaviour
 			// Only the mesh for the current rotation is reassigned to the filter.
 			if(i == rotID)
 			{
-				var brMesh = currentData.renderMesh;
-				obj.GetComponent<MeshFilter>().mesh = brMesh;
+				obj.GetComponent<MeshFilter>().mesh = currentRendMesh;
 			}
 		}
 	}
@@ -1024,10 +1015,9 @@ public class Building : MonoBehaviour
 	{
 		if(GUIs.randColor.isOn)
 		{
-			var randColor = Random.value;
 			// Half the random colors are opaque; the other half get alpha in [0.2, 1], which
 			// RecolorBrick treats as translucent below 1.
-			return randColor < 0.5f
+			return Random.value < 0.5f
 				? Random.ColorHSV(0f, 1f, 1f, 1f, 0.5f, 1f)
 				: Random.ColorHSV(0f, 1f, 1f, 1f, 0.5f, 1f, 0.2f, 1f);
 		}
@@ -1044,7 +1034,6 @@ public class Building : MonoBehaviour
 		var clone = Instantiate(refBrick, pos, Quaternion.identity);
 		clone.SetActive(true);
 		var cData = clone.GetComponent<BrickData>();
-		var cMeshData = clone.GetComponents<BrickMeshData>();
 
 		//Data was already cloned to clone in instantiate.
 		//Make the current clone stored in each variant truly unique,
@@ -1055,10 +1044,9 @@ public class Building : MonoBehaviour
 		// reference brick and other clones untouched.
 		for(int i = 0; i < 4; i++)
 		{
-			var mData = metaData[i].renderMesh;
-			var newMesh = Instantiate(mData);
+			var newMesh = Instantiate(metaData[i].renderMesh);
 			newMesh.name = "ClonedMesh_" + Time.timeSinceLevelLoad + "_" + i;
-			cMeshData[i].renderMesh = newMesh;
+			metaData[i].renderMesh = newMesh;
 
 			//Only the brick being displayed should have its mesh filter edited
 			if(i == rotID)
