@@ -701,7 +701,7 @@ public class Building : MonoBehaviour
 		}
 
 		// Add current grid configuration to the octree.
-		for(var i = 0; i < 4; i++)
+		for(var i = 0; i < meshLists.Length; i++)
 		{
 			var meshList = meshLists[i];
 

@@ -147,7 +147,7 @@ public class OctreeStruct : MonoBehaviour
 		var meshLists = new[] { meshData.gridMeshes_X, meshData.gridMeshes_D, meshData.gridMeshes_U, meshData.gridMeshes_B };
 
 		// Only its own cells: a neighbour's cell in the same place has another direction letter.
-		for(var i = 0; i < 4; i++)
+		for(var i = 0; i < meshLists.Length; i++)
 		{
 			foreach(var mesh in meshLists[i])
 			{
