@@ -1168,11 +1168,11 @@ public static class ExtendingVector3
 	public static bool IsLesserOrEqual(this Vector3 local, Vector3 other)
 	{
 		// Lesser-or-equal on every axis, using the same float tolerance as IsGreaterOrEqual.
-		var xIsG = local.x < other.x || Mathf.Approximately(local.x, other.x);
-		var yIsG = local.y < other.y || Mathf.Approximately(local.y, other.y);
-		var zIsG = local.z < other.z || Mathf.Approximately(local.z, other.z);
+		var xIsL = local.x < other.x || Mathf.Approximately(local.x, other.x);
+		var yIsL = local.y < other.y || Mathf.Approximately(local.y, other.y);
+		var zIsL = local.z < other.z || Mathf.Approximately(local.z, other.z);
 
-		if(xIsG && yIsG && zIsG)
+		if(xIsL && yIsL && zIsL)
 		{
 			return true;
 		}
@@ -1182,11 +1182,11 @@ public static class ExtendingVector3
 
 	public static bool IsLesser(this Vector3 local, Vector3 other)
 	{
-		var xIsG = local.x < other.x;
-		var yIsG = local.y < other.y;
-		var zIsG = local.z < other.z;
+		var xIsL = local.x < other.x;
+		var yIsL = local.y < other.y;
+		var zIsL = local.z < other.z;
 
-		if(xIsG && yIsG && zIsG)
+		if(xIsL && yIsL && zIsL)
 		{
 			return true;
 		}
@@ -1199,11 +1199,11 @@ public static class ExtendingVector3
 	/// </summary>
 	public static bool IsCompLesser(this Vector3 local, Vector3 other)
 	{
-		var xIsG = local.x < other.x;
-		var yIsG = local.y < other.y;
-		var zIsG = local.z < other.z;
+		var xIsL = local.x < other.x;
+		var yIsL = local.y < other.y;
+		var zIsL = local.z < other.z;
 
-		if(xIsG || yIsG || zIsG)
+		if(xIsL || yIsL || zIsL)
 		{
 			return true;
 		}
