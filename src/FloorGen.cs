@@ -72,9 +72,9 @@ public class FloorGen : MonoBehaviour
             return;
         }
 
-        float HxStartRel = chRadRel * chSize;
+        float floorRadius = chRadRel * chSize;
         // Full width of the square, e.g. radius 2 and size 512 give 5 × 512 = 2560.
-        float HxEndRel = (chRadRel + chRadRel + 1) * chSize;
+        float floorWidth = (chRadRel + chRadRel + 1) * chSize;
 
         // Arrays are sized for the full (2r+1)² square. Circle mode fills fewer tiles and leaves
         // the remaining slots at default values.
@@ -87,61 +87,61 @@ public class FloorGen : MonoBehaviour
         Vector3[] veVectors = new Vector3[vertsCount];
         Vector2[] uvVectors = new Vector2[vertsCount];
         Vector4[] TanVectors = new Vector4[vertsCount];
-        Vector3[] NoVectors = new Vector3[vertsCount];
+        Vector3[] NormVectors = new Vector3[vertsCount];
 
         int[] triangles = new int[tilecount * 6];
 
-        int TAC = 0;
-        int UVC = 0;
-        int TNC = 0;
-        int TRC = 0;
+        int vertIndex = 0;
+        int uvIndex = 0;
+        int triIndex = 0;
+        int tanIndex = 0;
 
-        for (float h = -1 * HxStartRel; h <= HxStartRel; h += chSize)
+        for (float h = -1 * floorRadius; h <= floorRadius; h += chSize)
         {
-            for (float w = -1 * HxStartRel; w <= HxStartRel; w += chSize)
+            for (float w = -1 * floorRadius; w <= floorRadius; w += chSize)
             {
                 float posx = plX + w;
                 float posz = plZ + h;
 
                 if (!squareGrid)
                 {
-                    if (Vector2.Distance(new Vector2(posx, posz), new Vector2(plX, plZ)) > HxStartRel)
+                    if (Vector2.Distance(new Vector2(posx, posz), new Vector2(plX, plZ)) > floorRadius)
                     {
                         continue;
                     }
                 }
 
-                veVectors[TAC] = new Vector3(posx, 0, posz);
-                veVectors[TAC + 1] = new Vector3(posx, 0, posz + chSize);
-                veVectors[TAC + 2] = new Vector3(posx + chSize, 0, posz + chSize);
-                veVectors[TAC + 3] = new Vector3(posx + chSize, 0, posz);
+                veVectors[vertIndex] = new Vector3(posx, 0, posz);
+                veVectors[vertIndex + 1] = new Vector3(posx, 0, posz + chSize);
+                veVectors[vertIndex + 2] = new Vector3(posx + chSize, 0, posz + chSize);
+                veVectors[vertIndex + 3] = new Vector3(posx + chSize, 0, posz);
 
-                uvVectors[UVC] = new Vector2(0, 0);
-                uvVectors[UVC + 1] = new Vector2(0, UVSc);
-                uvVectors[UVC + 2] = new Vector2(UVSc, UVSc);
-                uvVectors[UVC + 3] = new Vector2(UVSc, 0);
+                uvVectors[uvIndex] = new Vector2(0, 0);
+                uvVectors[uvIndex + 1] = new Vector2(0, UVSc);
+                uvVectors[uvIndex + 2] = new Vector2(UVSc, UVSc);
+                uvVectors[uvIndex + 3] = new Vector2(UVSc, 0);
 
-                NoVectors[TAC] = new Vector3(0, 1, 0);
-                NoVectors[TAC + 1] = new Vector3(0, 1, 0);
-                NoVectors[TAC + 2] = new Vector3(0, 1, 0);
-                NoVectors[TAC + 3] = new Vector3(0, 1, 0);
+                NormVectors[vertIndex] = new Vector3(0, 1, 0);
+                NormVectors[vertIndex + 1] = new Vector3(0, 1, 0);
+                NormVectors[vertIndex + 2] = new Vector3(0, 1, 0);
+                NormVectors[vertIndex + 3] = new Vector3(0, 1, 0);
 
-                TanVectors[TRC] = new Vector4(1, 0, 0, -1);
-                TanVectors[TRC + 1] = new Vector4(1, 0, 0, -1);
-                TanVectors[TRC + 2] = new Vector4(1, 0, 0, -1);
-                TanVectors[TRC + 3] = new Vector4(1, 0, 0, -1);
+                TanVectors[tanIndex] = new Vector4(1, 0, 0, -1);
+                TanVectors[tanIndex + 1] = new Vector4(1, 0, 0, -1);
+                TanVectors[tanIndex + 2] = new Vector4(1, 0, 0, -1);
+                TanVectors[tanIndex + 3] = new Vector4(1, 0, 0, -1);
 
-                triangles[TNC] = TAC;
-                triangles[TNC + 1] = TAC + 1;
-                triangles[TNC + 2] = TAC + 2;
-                triangles[TNC + 3] = TAC;
-                triangles[TNC + 4] = TAC + 2;
-                triangles[TNC + 5] = TAC + 3;
+                triangles[triIndex] = vertIndex;
+                triangles[triIndex + 1] = vertIndex + 1;
+                triangles[triIndex + 2] = vertIndex + 2;
+                triangles[triIndex + 3] = vertIndex;
+                triangles[triIndex + 4] = vertIndex + 2;
+                triangles[triIndex + 5] = vertIndex + 3;
 
-                TAC += 4;
-                UVC += 4;
-                TRC += 4;
-                TNC += 6;
+                vertIndex += 4;
+                uvIndex += 4;
+                tanIndex += 4;
+                triIndex += 6;
             }
         }
 
@@ -151,13 +151,13 @@ public class FloorGen : MonoBehaviour
         FloorMesh.vertices = veVectors;
         FloorMesh.uv = uvVectors;
         FloorMesh.triangles = triangles;
-        FloorMesh.normals = NoVectors;
+        FloorMesh.normals = NormVectors;
         FloorMesh.RecalculateBounds();
         FloorMesh.tangents = TanVectors;
 
         MF.mesh = FloorMesh;
 
-        Col.size = new Vector3(HxEndRel, 1, HxEndRel);
+        Col.size = new Vector3(floorWidth, 1, floorWidth);
         // Each tile spans plX to plX+chSize, so the centre tile's middle is half a tile further
         // on.
         Col.center = new Vector3(plX + chSize / 2, -0.5f, plZ + chSize / 2);
