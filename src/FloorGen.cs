@@ -96,16 +96,16 @@ public class FloorGen : MonoBehaviour
         int triIndex = 0;
         int tanIndex = 0;
 
-        for (float h = -1 * floorRadius; h <= floorRadius; h += chSize)
+        for (float h = -floorRadius; h <= floorRadius; h += chSize)
         {
-            for (float w = -1 * floorRadius; w <= floorRadius; w += chSize)
+            for (float w = -floorRadius; w <= floorRadius; w += chSize)
             {
                 float posx = plX + w;
                 float posz = plZ + h;
 
                 if (!squareGrid)
                 {
-                    if (Vector2.Distance(new Vector2(posx, posz), new Vector2(plX, plZ)) > floorRadius)
+                    if (Vector2.Distance(new Vector2(posx, posz), plPosXZ) > floorRadius)
                     {
                         continue;
                     }
@@ -165,7 +165,7 @@ public class FloorGen : MonoBehaviour
         chRadRel_prev = chRadRel;
         chRad_prev = chRad;
         chSize_prev = chSize;
-        plPosXZ_prev = new Vector2(plX, plZ);
+        plPosXZ_prev = plPosXZ;
 
         // Grows the floor by one ring per frame. Because this runs after the previous values are
         // stored, the next frame differs and rebuilds, until the clamp holds chRadRel at chRad and
